@@ -2416,11 +2416,11 @@ namespace Lorraria.DMM
             {
                 // IMM and BUS both show as running; EXT shows as triggered. Other replies pass
                 // through unchanged.
-                strResult = (SystemLanguage == tagSystemLanguage.CN) ? "自动" : "Run";
+                strResult = (SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE) ? "自动" : "Run";
             }
             else if (strResult.Equals("EXT"))
             {
-                strResult = (SystemLanguage == tagSystemLanguage.CN) ? "触发" : "Trig";
+                strResult = (SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE) ? "触发" : "Trig";
             }
             return strResult;
         }
@@ -4365,7 +4365,7 @@ namespace Lorraria.DMM
         /// <summary>
         /// 记录当前的语言环境
         /// </summary>
-        private tagSystemLanguage m_nSystemLanguage = tagSystemLanguage.CN;
+        private tagSystemLanguage m_nSystemLanguage = tagSystemLanguage.SYSTEM_LANG_CHINESE;
 
         /// <summary>
         /// 记录当前的语言环境

@@ -163,7 +163,44 @@ namespace Lorraria.DMM
         /// </summary>
         DATA_LOG_RATE
     }
+
+    /// <summary>
+    /// 测量功能，其顺序即SCPICommand命令表的列序
+    /// </summary>
+    public enum MeasureMode
+    {
+        DCV,
+        ACV,
+        DCI,
+        ACI,
+        RES,
+        FRES,
+        CAP,
+        FREQ,
+        CONT,
+        DIOD,
+        TEMP
+    }
+
+    /// <summary>
+    /// 测量显示位数
+    /// </summary>
+    public enum tagDMMMeasDigits
+    {
+        MEAS_FIVE_DIGITS = 5,
+        MEAS_SIX_DIGITS = 6,
+        MEAS_SEVEN_DIGITS = 7
+    }
     #endregion
+
+    /// <summary>
+    /// 驱动函数的返回值：成功为0，失败小于0
+    /// </summary>
+    static class DMMResult
+    {
+        public const int DMM_SUCCESS = 0;
+        public const int DMM_FAILURE = -1;
+    }
 
     #region 结构体
 

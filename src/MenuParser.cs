@@ -570,7 +570,7 @@ namespace Lorraria.DMM
             if ((nResPos >= 4) && (nResPos <= 6))
             {
                 m_nSelected = nResPos - 3;
-                m_pDeviceProxy.SetCurrentDigit((tagDMMMeasDigits)(nResPos + 1));
+                m_pDeviceProxy.SetCurrentDigit(nResPos + 1);
             }
         }
 
@@ -711,15 +711,15 @@ namespace Lorraria.DMM
                     SetDigitsSelectedPos();
                     return;
                 case 8:
-                    m_pDeviceProxy.SetCurrentDigit(tagDMMMeasDigits.MEAS_FIVE_DIGITS);
+                    m_pDeviceProxy.SetCurrentDigit((int)tagDMMMeasDigits.MEAS_FIVE_DIGITS);
                     SetDigitsSelectedPos();
                     return;
                 case 9:
-                    m_pDeviceProxy.SetCurrentDigit(tagDMMMeasDigits.MEAS_SIX_DIGITS);
+                    m_pDeviceProxy.SetCurrentDigit((int)tagDMMMeasDigits.MEAS_SIX_DIGITS);
                     SetDigitsSelectedPos();
                     return;
                 case 10:
-                    m_pDeviceProxy.SetCurrentDigit(tagDMMMeasDigits.MEAS_SEVEN_DIGITS);
+                    m_pDeviceProxy.SetCurrentDigit((int)tagDMMMeasDigits.MEAS_SEVEN_DIGITS);
                     SetDigitsSelectedPos();
                     return;
                 case 11:
