@@ -3793,7 +3793,9 @@ namespace Lorraria.DMM
         /// </summary>
         public void DisposeArraySpace()
         {
-
+            m_pGraphList.Clear();
+            m_pGraphList.TrimExcess();
+            m_nTotalNum = 0;
         }
 
         /// <summary>

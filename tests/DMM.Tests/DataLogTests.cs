@@ -66,6 +66,13 @@ namespace Lorraria.DMM.Tests
             Assert.Equal(10, pProxy.CurrentDataLogStartPos);
             Assert.True(m_pPanel.Press(1));
             Assert.Equal((1.0).ToString("E7"), pProxy.GetDataLogDataFromArray()[0]);
+
+            // Exit: back to the live reading and the DATA menu, the read-back data released.
+            Assert.True(m_pPanel.Press(3));
+            Assert.True(m_pPanel.Press(5));
+            Assert.Equal(tagViewMode.COMMON_VIEW_MODE, pProxy.CurrentViewMode);
+            Assert.Equal("DataLog", pMenu.GetMenuPath());
+            Assert.Empty(pProxy.GetGraphDataList());
         }
 
         [Fact]
