@@ -25,7 +25,6 @@ namespace Lorraria.DMM
         /// </summary>
         private static readonly int[] m_nEditArrowIDs = new int[] { 40, 41, 43, 42 };
 
-        private MessageManager m_pManager;
         private DMMDeviceProxy m_pDeviceProxy;
         private WorkThreadModule m_pWorkThreadModule;
         private MenuParser m_pMenu;
@@ -56,8 +55,7 @@ namespace Lorraria.DMM
             m_pDocument.DeviceProxy = m_pDeviceProxy;
             m_pDocument.AddMenu(m_pMenu);
             m_pDocument.AddView(pWindow);
-            m_pManager = pManager;
-            m_pManager.m_newMessage += new EventHandler<NewMessageEventArgs>(OnNewMessage);
+            pManager.m_newMessage += new EventHandler<NewMessageEventArgs>(OnNewMessage);
         }
 
         /// <summary>
