@@ -41,6 +41,11 @@ namespace Lorraria.DMM
         private bool m_bDisposed = false;
 
         /// <summary>
+        /// 选择了新的通讯方式,下一次刷新按离线重新连接
+        /// </summary>
+        private bool m_bReconnect = false;
+
+        /// <summary>
         /// 曲线视图之前显示的视图
         /// </summary>
         private tagViewMode m_nPrevViewMode = tagViewMode.COMMON_VIEW_MODE;
@@ -99,10 +104,11 @@ namespace Lorraria.DMM
                 {
                     return;
                 }
-                m_pDeviceProxy.UpdateCommunication(m_bOnline);
+                m_pDeviceProxy.UpdateCommunication(m_bOnline && !m_bReconnect);
+                m_bReconnect = false;
                 bool bWasOnline = m_bOnline;
                 m_bOnline = m_pDocument.GetCurrentDeviceOnline();
-                if (m_bOnline && !bWasOnline)
+                if (m_bOnline && !bWasOnline && IsLiveView())
                 {
                     m_pMenu.SetDeviceModeAndGenMenu(m_pDeviceProxy.GetCurrentMeasMode());
                     // A good firmware file of another version than the instrument's is offered.
@@ -167,6 +173,15 @@ namespace Lorraria.DMM
         }
 
         /// <summary>
+        /// The live reading shows: no data log view and no upgrade offer, run or result.
+        /// </summary>
+        private bool IsLiveView()
+        {
+            return m_pDeviceProxy.CurrentViewMode == tagViewMode.COMMON_VIEW_MODE && !m_pDeviceProxy.ShowUpgradeTips &&
+                !m_pDeviceProxy.ShowUpgradeProcess && !m_pDeviceProxy.ShowUpgradeResult;
+        }
+
+        /// <summary>
         /// Handles one message of the window: Flag says what was pressed, Position or Data which.
         /// </summary>
         private void OnNewMessage(object sender, NewMessageEventArgs e)
@@ -174,6 +189,17 @@ namespace Lorraria.DMM
             tagMessageInfo Info = e.m_Info;
             lock (m_objLock)
             {
+                // While the log is read back or the upgrade runs, only close is taken.
+                if ((m_pDeviceProxy.CurrentViewMode == tagViewMode.DATALOG_VIEW_READ_MODE || m_pDeviceProxy.ShowUpgradeProcess) && Info.Flag != 9)
+                {
+                    return;
+                }
+                // A data log view or the upgrade offer or result keeps its menu: its own soft keys
+                // (Exit, Upgrade, Cancel) lead out.
+                if (!IsLiveView() && (Info.Flag == 0 || Info.Flag == 1 || Info.Flag == 5 || Info.Flag == 11))
+                {
+                    return;
+                }
                 switch (Info.Flag)
                 {
                     case 0:     // function key
@@ -211,8 +237,9 @@ namespace Lorraria.DMM
                     case 6:     // one typed character
                         m_pDeviceProxy.ReplaceEditValue(Info.Data[0]);
                         break;
-                    case 7:     // 0 USB, 1 LAN
+                    case 7:     // 0 USB, 1 LAN, connected on the next tick
                         m_pDeviceProxy.SelectCommunication(Info.Position);
+                        m_bReconnect = true;
                         break;
                     case 8:     // new LAN address, connected on the next tick
                         m_pDeviceProxy.NewCommIPAddr = Info.Data;
