@@ -56,6 +56,7 @@ static const FuncInfo FN[] = {
     {"TEMP", "TEMP", NULL, NULL, NULL, 0, 0},
 };
 #define NFUNC N(FN)
+#define FREQ_FUNC 7 /* FN row of FREQ: its range is the signal's voltage range, not the frequency's */
 
 /* ---- plain stored settings: header, power-on value, current value ---- */
 typedef struct {
@@ -94,6 +95,7 @@ static int g_hasfetch;
 
 static double g_smax, g_smin, g_ssum;        /* statistics */
 static long g_scount;
+static int g_nulltake;                       /* NULL takes the next reading as its offset */
 
 static double g_log[MAX_LOG];                /* data log */
 static long g_logn, g_logcap;
@@ -203,7 +205,7 @@ static double cur_range(int f)
     const FuncInfo *fi = &FN[f];
     if (!fi->tab) return 0;
     if (!g_auto[f]) return g_range[f];
-    if (!g_haslast[f]) return fi->defrange;
+    if (!g_haslast[f] || f == FREQ_FUNC) return fi->defrange;
     double a = fabs(g_last[f]);
     for (int i = 0; i < fi->ntab; i++)
         if (1.2 * fi->tab[i] >= a) return fi->tab[i];
@@ -223,6 +225,29 @@ static int stats_on(void)
     return strncasecmp(sval("CALC:FUNC"), "AVER", 4) == 0 && strcasecmp(sval("CALC:STAT"), "ON") == 0;
 }
 
+static int math_on(const char *fn)
+{
+    return strcasecmp(sval("CALC:FUNC"), fn) == 0 && strcasecmp(sval("CALC:STAT"), "ON") == 0;
+}
+
+/* a reading as the math function switched on computes it (AVER and LIM leave it as it is) */
+static double apply_math(double v)
+{
+    double r = 0;
+    if (math_on("NULL")) {
+        if (g_nulltake) snprintf(stored("CALC:NULL:OFFS")->val, VALLEN, "%.9E", v);
+        g_nulltake = 0;
+        parse_num(sval("CALC:NULL:OFFS"), &r);
+        return v - r;
+    }
+    if (math_on("DBM") || math_on("DB")) {
+        parse_num(sval("CALC:DBM:REF"), &r);
+        v = 10 * log10(v * v / (r * 0.001));
+        if (math_on("DB")) { parse_num(sval("CALC:DB:REF"), &r); v -= r; }
+    }
+    return v;
+}
+
 static void stats_clear(void)
 {
     g_scount = 0;
@@ -237,7 +262,8 @@ static double take_reading(void)
     int f = g_func;
     g_last[f] = v;
     g_haslast[f] = 1;
-    if (FN[f].tab && !g_auto[f] && fabs(v) > 1.2 * g_range[f]) v = OVERLOAD;
+    if (FN[f].tab && f != FREQ_FUNC && !g_auto[f] && fabs(v) > 1.2 * g_range[f]) v = OVERLOAD;
+    else v = apply_math(v);
     if (stats_on()) {
         if (g_scount == 0 || v > g_smax) g_smax = v;
         if (g_scount == 0 || v < g_smin) g_smin = v;
@@ -412,9 +438,10 @@ static void command(const char *cmd)
         return;
     }
     if (!q && (strcasecmp(hdr, "CALC:FUNC") == 0 || strcasecmp(hdr, "CALC:STAT") == 0)) {
-        int was = stats_on();
+        int was = stats_on(), wasnull = math_on("NULL");
         snprintf(stored(hdr)->val, VALLEN, "%s", arg);
         if (!was && stats_on()) stats_clear();
+        if (!wasnull && math_on("NULL")) g_nulltake = 1;
         return;
     }
     if (strcasecmp(hdr, "DAT:CONF:STOP") == 0) {

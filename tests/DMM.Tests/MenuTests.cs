@@ -127,5 +127,35 @@ namespace Lorraria.DMM.Tests
             Assert.False(pProxy.GetDataLogRunState());
             Assert.Equal("确定", m_pPanel.Labels()[3]);
         }
+
+        [Fact]
+        public void TriggerHoldsItsReadingAndDelayIsTyped()
+        {
+            DMMDeviceProxy pProxy = m_pPanel.Proxy;
+            m_pPanel.Menu.SetDeviceModeAndGenMenu("DCV");
+            m_pPanel.Send("SIM:INP 1.5,2.5");
+
+            m_pPanel.Menu.OnCommand(61);
+            Assert.Equal("触发", pProxy.GetTriggerMode());
+            double dbValue = 0;
+            Assert.True(pProxy.GetCurrentMeasureDataFetch(ref dbValue));
+            Assert.Equal(1.5, dbValue);
+            m_pPanel.Menu.OnCommand(67);
+            Assert.Equal("自动", pProxy.GetTriggerMode());
+
+            m_pPanel.Menu.GenMenuByBtn("Config");
+            Assert.True(m_pPanel.Press(2));
+            Assert.Equal("0000.000 S", pProxy.StrEditValue);
+            for (int i = 0; i < 3; ++i)
+            {
+                m_pPanel.Menu.OnCommand(42);
+            }
+            pProxy.ReplaceEditValue('2');
+            m_pPanel.Menu.OnCommand(42);
+            pProxy.ReplaceEditValue('5');
+            Assert.Equal("0002.500 S", pProxy.StrEditValue);
+            Assert.True(m_pPanel.Press(1));
+            Assert.Equal(2.5, pProxy.GetTriggerDelayTime());
+        }
     }
 }
