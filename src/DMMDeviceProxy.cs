@@ -3703,9 +3703,11 @@ namespace Lorraria.DMM
                             if (nCount > nCreepNumber)
                             {
                                 m_nTotalNum = nIndex - 1;
-                                m_nProgressBarDataLogRead = 100;
+                                m_nProgressBarDataLogRead = 1000;
                                 break;
                             }
+                            // Nothing was read: the same block is asked for again.
+                            continue;
                         }
                         else
                         {
@@ -3717,6 +3719,17 @@ namespace Lorraria.DMM
                         string[] strArray = strOutput.Split(',');
                         for (int i = 0; i < strArray.Length; ++i)
                         {
+                            // Graph X is the 0-based sample index. The CSV export adds 1 to show
+                            // the device's 1-based numbering.
+                            int nCopyIndex = i + nIndex - 1;
+                            // The device may return more values than remain. Anything past
+                            // m_nTotalNum is dropped before the statistics, so neither they nor
+                            // the list go beyond the count taken at start.
+                            if (nCopyIndex >= m_nTotalNum)
+                            {
+                                break;
+                            }
+
                             dbValue = 0;
                             StringToDouble(strArray[i], ref dbValue);
 
@@ -3741,17 +3754,6 @@ namespace Lorraria.DMM
                                 }
                             }
                             dbSum += dbValue;
-                            // Graph X is the 0-based sample index. The CSV export adds 1 to show
-                            // the device's 1-based numbering.
-                            int nCopyIndex = i + nIndex - 1;
-                            // The device may return more values than remain. Anything past
-                            // m_nTotalNum is dropped so the list never exceeds the count taken at
-                            // start.
-                            if (nCopyIndex >= m_nTotalNum)
-                            {
-                                break;
-                            }
-
                             Point pPoint = new Point((double)nCopyIndex, dbValue);
                             m_pGraphList.Add(pPoint);
                         }
@@ -3768,7 +3770,7 @@ namespace Lorraria.DMM
                 }
                 else
                 {
-                    m_nProgressBarDataLogRead = 100;
+                    m_nProgressBarDataLogRead = 1000;
                 }
             }
             catch (Exception ex)
@@ -3847,26 +3849,29 @@ namespace Lorraria.DMM
             {
                 IsSaveingDataLogData = true;
                 string strFileName = (string)lpParam;
-                FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write);
-                // Encoding.Default writes in the system ANSI code page.
-                StreamWriter sw = new StreamWriter(fs, Encoding.Default);
-                sw.WriteLine("数据采集配置信息:");
-                sw.WriteLine("Measure Type," + this.m_strDataLogMeasMode);
-                sw.WriteLine("Measure Range," + this.m_strDataLogMeasRange);
-                sw.WriteLine("Data Count," + this.m_nTotalNum);
-                sw.WriteLine("Maximum Value," + this.m_dbDataLogMaxValue);
-                sw.WriteLine("Minimum Value," + this.m_dbDataLogMinValue);
-                sw.WriteLine("Average Value," + this.m_dbDataLogAverageValue);
-                sw.WriteLine("DataLog Time," + DateTime.Now.ToString());
-                sw.WriteLine("");
-
-                for (int i = 0; i < this.m_pGraphList.Count; ++i)
+                // Encoding.Default writes in the system ANSI code page. The file is closed even
+                // when a write fails.
+                using (FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write))
+                using (StreamWriter sw = new StreamWriter(fs, Encoding.Default))
                 {
-                    sw.WriteLine((this.m_pGraphList[i].X + 1.0) + "," + this.m_pGraphList[i].Y);
+                    sw.WriteLine("数据采集配置信息:");
+                    sw.WriteLine("Measure Type," + this.m_strDataLogMeasMode);
+                    sw.WriteLine("Measure Range," + this.m_strDataLogMeasRange);
+                    sw.WriteLine("Data Count," + this.m_nTotalNum);
+                    sw.WriteLine("Maximum Value," + this.m_dbDataLogMaxValue);
+                    sw.WriteLine("Minimum Value," + this.m_dbDataLogMinValue);
+                    sw.WriteLine("Average Value," + this.m_dbDataLogAverageValue);
+                    sw.WriteLine("DataLog Time," + DateTime.Now.ToString());
+                    sw.WriteLine("");
+
+                    for (int i = 0; i < this.m_pGraphList.Count; ++i)
+                    {
+                        sw.WriteLine((this.m_pGraphList[i].X + 1.0) + "," + this.m_pGraphList[i].Y);
+                    }
+                    sw.Flush();
+                    sw.Close();
+                    fs.Close();
                 }
-                sw.Flush();
-                sw.Close();
-                fs.Close();
             }
             catch (Exception ex)
             {
@@ -3904,6 +3909,11 @@ namespace Lorraria.DMM
                 }
                 int nIndex = 0;
                 double dbTempValue = m_dbDataLogMaxValue - m_dbDataLogMinValue;
+                // A flat log (max equal to min) draws every value at 0.
+                if (dbTempValue == 0)
+                {
+                    dbTempValue = 1;
+                }
                 for (int i = 0; i < nNumber; ++i)
                 {
                     pArrayGraph[i] = (float)((this.m_pGraphList[nIndex].Y - m_dbDataLogMinValue) / dbTempValue);
@@ -4038,9 +4048,8 @@ namespace Lorraria.DMM
             get { return m_strContRes; }
             set {
                 double dbValue = 0;
-                StringToDouble(value, ref dbValue);
-                // Only thresholds up to 1200 Ω are stored.
-                if (dbValue <= 1200)
+                // Only text that parses as a threshold up to 1200 Ω is stored.
+                if (StringToDouble(value, ref dbValue) && dbValue <= 1200)
                 {
                     m_strContRes = value; 
                 }

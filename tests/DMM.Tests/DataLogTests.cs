@@ -73,6 +73,13 @@ namespace Lorraria.DMM.Tests
             Assert.Equal(tagViewMode.COMMON_VIEW_MODE, pProxy.CurrentViewMode);
             Assert.Equal("DataLog", pMenu.GetMenuPath());
             Assert.Empty(pProxy.GetGraphDataList());
+
+            // Counted 14 but the log holds 12: the empty replies past its end add no sample.
+            pProxy.CurrentDataLogTotalCount = 14;
+            pProxy.ReadBulkData(null);
+            Assert.Equal(12, pProxy.GetGraphDataList().Count);
+            Assert.Equal(1.0, pProxy.DataLogMinValue);
+            Assert.Equal(6.5, pProxy.DataLogAverageValue, 9);
         }
 
         [Fact]
