@@ -57,6 +57,9 @@ namespace Lorraria.DMM
         public static extern IntPtr DispatchMessage(ref WinMSG lpMsg);
 
         [DllImport("user32")]
+        public static extern void PostQuitMessage(int nExitCode);
+
+        [DllImport("user32")]
         public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
         [DllImport("user32")]

@@ -39,8 +39,8 @@ namespace Lorraria.DMM
         public void RemoveView(MainWindow pWindow)
         {
             if (pWindow == null || pWindow.Document != this) { return; }
-            this.m_pWindow.Document = null;
-            this.m_pWindow = null;
+            pWindow.Document = null;
+            if (this.m_pWindow == pWindow) { this.m_pWindow = null; }
         }
 
         /// <summary>

@@ -240,12 +240,15 @@ namespace Lorraria.DMM
 
         private void CloseEvent()
         {
-            // Closing is refused while datalog data is being saved. Frame disposal and the close
-            // message are skipped in that case.
-            if (m_pDocement != null && m_pDocement.GetCurrentIsSavingDataLogData()) 
+            // Closing is refused while datalog data is being saved. Hiding, frame disposal and the
+            // close message are skipped in that case, and once they have been done.
+            if (m_bCloseApp || (m_pDocement != null && m_pDocement.GetCurrentIsSavingDataLogData()))
             {
                 return;
             }
+            // The window is hidden first so it disappears at once while the frame is disposed and
+            // the close message is sent.
+            this.Hide();
             // Set before sending so the close message passes the offline filter in
             // SendMessageInfo.
             m_bCloseApp = true;
@@ -260,9 +263,6 @@ namespace Lorraria.DMM
 
         private void closeBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The window is hidden first so it disappears at once while the frame is disposed and
-            // the close message is sent.
-            this.Hide();
             CloseEvent();
             Application.Current.MainWindow.Close();
         }
@@ -616,8 +616,9 @@ namespace Lorraria.DMM
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            this.Hide();
             CloseEvent();
+            // Refused while datalog data is being saved: the window stays open.
+            e.Cancel = !m_bCloseApp;
         }
 
         internal DMMDocument Document
@@ -654,12 +655,12 @@ namespace Lorraria.DMM
                 return;
             }
 
-            m_bIsOnline = bFlag;
-            SwitchPowerOnOff(m_bIsOnline);
-            // Set true when the new online flag differs from the stored switch flag.
+            // Set true when the new online flag differs from the previous update's.
             // UpdateCommonView then forces a full status refresh even while a datalog or progress
             // bar is running.
-            m_bIsSwitchOnline = (m_bIsOnline != m_bIsSwitchOnline) ? true : false;
+            m_bIsSwitchOnline = (bFlag != m_bIsOnline) ? true : false;
+            m_bIsOnline = bFlag;
+            SwitchPowerOnOff(m_bIsOnline);
           
             // Language is re-read on every update, so all UI strings follow the instrument's
             // language setting.
@@ -773,6 +774,10 @@ namespace Lorraria.DMM
            
 
 
+            // The slow-reading marker is cleared before every refresh. UpdateData sets it again
+            // only when the instrument asks for it.
+            this.tb_running_slow.Text = "";
+
             ////////数据采集刷新或仪表显示进度条////////
             this.UpdateDataArea(bFlag);
 
@@ -784,9 +789,6 @@ namespace Lorraria.DMM
                 this.SwitchFrontRearPanel();
                 this.SwitchUSBConnection();
             }
-            // The slow-reading marker is cleared on every refresh. UpdateData sets it again only
-            // when the instrument asks for it.
-            this.tb_running_slow.Text = "";
         }
 
         private void SetTextBoxTextValue(String strCtlName, String strValue)
@@ -1025,7 +1027,7 @@ namespace Lorraria.DMM
                     tb_data.FontSize = (double)m_pDocement.GetCurrentFontSize();
                     String strDataSource = m_pDocement.GetCurrentDataSource();
                     // The asterisk is shown only when both document flags are set. It is cleared
-                    // again by UpdateCommonView after each refresh.
+                    // again by UpdateCommonView before each refresh.
                     if (m_pDocement.GetCurrentIsShowAsterisk() && m_pDocement.GetCurrentIsUpdateShowAsterisk())
                     {
                         tb_running_slow.Text = "*";

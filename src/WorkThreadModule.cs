@@ -250,6 +250,9 @@ namespace Lorraria.DMM
                 DMMDeviceInterface.SetEvent(m_hThreadEvent);
 
                 bool bFinish = false;
+                // A quit message taken by the pump below, posted again once the command is done.
+                bool bQuit = false;
+                int nQuitCode = 0;
 
                 uint count = 1;
                 uint flag = 0x0012; //WM_QUIT
@@ -269,9 +272,12 @@ namespace Lorraria.DMM
                         WinMSG msg = new WinMSG();
                         while (DMMDeviceInterface.PeekMessage(ref msg, IntPtr.Zero, 0, 0, PM))
                         {
-                            // A quit message stops this pump round and leaves it unhandled here.
+                            // A quit message stops this pump round and is kept for the main
+                            // message loop, so the application still exits.
                             if (msg.message == flag)
                             {
+                                bQuit = true;
+                                nQuitCode = msg.wParam;
                                 break;
                             }
                             else
@@ -297,6 +303,10 @@ namespace Lorraria.DMM
                             strResult = "";
                         }
                     }
+                }
+                if (bQuit)
+                {
+                    DMMDeviceInterface.PostQuitMessage(nQuitCode);
                 }
 
                 DMMDeviceInterface.CloseHandle(eventRead);

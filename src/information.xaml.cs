@@ -32,7 +32,14 @@ namespace Lorraria.DMM
             // Runs on a thread-pool thread, so the list must be rebuilt on the UI thread through
             // the dispatcher; Invoke blocks until that is done.
             this.Dispatcher.Invoke(new UpdateDelegate(UpdateProxy));
-            m_pDispTimer.Change(5 * 1000, System.Threading.Timeout.Infinite);
+            try
+            {
+                m_pDispTimer.Change(5 * 1000, System.Threading.Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The window was closed while this refresh waited for the UI thread.
+            }
         }
 
         public delegate void UpdateDelegate();
@@ -48,8 +55,8 @@ namespace Lorraria.DMM
 
         private void closeBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Stops the periodic refresh before the window goes away, so no callback reaches a
-            // closed window.
+            // Stops the periodic refresh before the window goes away; a refresh already waiting
+            // for the UI thread then ends without re-arming it.
             m_pDispTimer.Dispose();
             this.Close();
         }
@@ -58,6 +65,13 @@ namespace Lorraria.DMM
         {
             m_pDispTimer.Dispose();
             this.Close();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // However the window is closed, the periodic refresh stops with it.
+            m_pDispTimer.Dispose();
+            base.OnClosed(e);
         }
 
         private void Drag_ip_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

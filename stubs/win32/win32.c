@@ -196,6 +196,7 @@ int PeekMessage(void *msg, void *hWnd, uint32_t min, uint32_t max, uint32_t remo
 }
 
 int TranslateMessage(void *msg) { (void)msg; return 0; }
+void PostQuitMessage(int code) { (void)code; }
 void *DispatchMessage(void *msg) { (void)msg; return NULL; }
 int ShowWindow(void *hWnd, int nCmdShow) { (void)hWnd; (void)nCmdShow; return 1; }
 int SetForegroundWindow(void *hWnd) { (void)hWnd; return 1; }
