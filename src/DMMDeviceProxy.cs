@@ -3869,8 +3869,6 @@ namespace Lorraria.DMM
                         sw.WriteLine((this.m_pGraphList[i].X + 1.0) + "," + this.m_pGraphList[i].Y);
                     }
                     sw.Flush();
-                    sw.Close();
-                    fs.Close();
                 }
             }
             catch (Exception ex)

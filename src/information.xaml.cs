@@ -55,21 +55,18 @@ namespace Lorraria.DMM
 
         private void closeBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Stops the periodic refresh before the window goes away; a refresh already waiting
-            // for the UI thread then ends without re-arming it.
-            m_pDispTimer.Dispose();
             this.Close();
         }
 
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
-            m_pDispTimer.Dispose();
             this.Close();
         }
 
         protected override void OnClosed(EventArgs e)
         {
-            // However the window is closed, the periodic refresh stops with it.
+            // However the window is closed, the periodic refresh stops with it; a refresh already
+            // waiting for the UI thread then ends without re-arming it.
             m_pDispTimer.Dispose();
             base.OnClosed(e);
         }
