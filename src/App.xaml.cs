@@ -20,7 +20,7 @@ namespace Lorraria.DMM
                 if (process.Id != current.Id)
                 {
                     //显示窗口
-                    DMMDeviceInterface.ShowWindow(process.MainWindowHandle, WS_SHOWNORMAL);
+                    DMMDeviceInterface.ShowWindow(process.MainWindowHandle, SW_SHOWNORMAL);
                     //激活窗口
                     DMMDeviceInterface.SetForegroundWindow(process.MainWindowHandle);
                     // Exit before base.OnStartup so the StartupUri window is never created in the
@@ -31,6 +31,6 @@ namespace Lorraria.DMM
             }
             base.OnStartup(e);
         }
-        const int WS_SHOWNORMAL = 1; // 以原来大小显示窗口
+        const int SW_SHOWNORMAL = 1; // 以原来大小显示窗口
     }
 }

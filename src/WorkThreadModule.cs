@@ -254,27 +254,27 @@ namespace Lorraria.DMM
                 bool bQuit = false;
                 int nQuitCode = 0;
 
-                uint count = 1;
-                uint flag = 0x0012; //WM_QUIT
-                uint PM = 1; //PM_REMOVE
-                uint QS = 0x04FF; //QS_ALLINPUT
+                uint nHandleCount = 1;
+                const uint WM_QUIT = 0x0012;
+                const uint PM_REMOVE = 1;
+                const uint QS_ALLINPUT = 0x04FF;
 
                 // Waiting with MsgWaitForMultipleObjects instead of a plain wait keeps the window
                 // responsive while the instrument answers.
                 while (!bFinish)
                 {                    
                     event1 = eventRead;
-                    uint result = DMMDeviceInterface.MsgWaitForMultipleObjects(count, ref event1, false, INFINITE, QS);
+                    uint result = DMMDeviceInterface.MsgWaitForMultipleObjects(nHandleCount, ref event1, false, INFINITE, QS_ALLINPUT);
                     // A return equal to the handle count means input arrived, not the event; pump
                     // messages and wait again.
-                    if (result == count)
+                    if (result == nHandleCount)
                     {
                         WinMSG msg = new WinMSG();
-                        while (DMMDeviceInterface.PeekMessage(ref msg, IntPtr.Zero, 0, 0, PM))
+                        while (DMMDeviceInterface.PeekMessage(ref msg, IntPtr.Zero, 0, 0, PM_REMOVE))
                         {
                             // A quit message stops this pump round and is kept for the main
                             // message loop, so the application still exits.
-                            if (msg.message == flag)
+                            if (msg.message == WM_QUIT)
                             {
                                 bQuit = true;
                                 nQuitCode = msg.wParam;
@@ -287,7 +287,7 @@ namespace Lorraria.DMM
                             }
                         }
                     }
-                    else if ((result >= 0) && (result < count))
+                    else if ((result >= 0) && (result < nHandleCount))
                     {
                         bFinish = true;
                         // If no result was pushed, the call reports success with an empty string.
