@@ -1181,11 +1181,11 @@ namespace Lorraria.DMM
                         if (p < menus.Count)
                         {
                             tagMenu menu = menus[p];
-                            // A matched entry with bFlag false still takes its slot but shows no
+                            // A matched entry with bEnabled false still takes its slot but shows no
                             // label.
                             if (i == menu.nPos)
                             {
-                                if (menu.bFlag)
+                                if (menu.bEnabled)
                                 {
                                     tb.Text = menu.strName;
                                 }

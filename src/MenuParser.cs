@@ -34,8 +34,7 @@ namespace Lorraria.DMM
         public MenuParser(DMMDeviceProxy pDevice)
         {
             m_XmlDoc = new XmlDocument();
-            string strMenu = Resources.menu;
-            m_XmlDoc.LoadXml(strMenu);
+            m_XmlDoc.LoadXml(Resources.menu);
             m_XmlRoot = m_XmlDoc.DocumentElement;
             m_MenuList = new List<tagMenu>();
             m_pDeviceProxy = pDevice;
@@ -67,25 +66,25 @@ namespace Lorraria.DMM
                         {
                             tagmenu.strName = element.Name;
                             tagmenu.nPos = iPos;
-                            XmlAttribute node = element.Attributes["name"];
-                            if (node != null)
+                            XmlAttribute nameAttribute = element.Attributes["name"];
+                            if (nameAttribute != null)
                             {
-                                tagmenu.strName = node.Value;
+                                tagmenu.strName = nameAttribute.Value;
                             }
                             if (m_pDeviceProxy.SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE)
                             {
-                                XmlAttribute node2 = element.Attributes["zh-cn"];
-                                if (node2 != null)
+                                XmlAttribute chineseAttribute = element.Attributes["zh-cn"];
+                                if (chineseAttribute != null)
                                 {
-                                    tagmenu.strName = node2.Value;
+                                    tagmenu.strName = chineseAttribute.Value;
                                 }
                             }
-                            XmlAttribute attribute = element.Attributes["pos"];
-                            if (attribute != null)
+                            XmlAttribute posAttribute = element.Attributes["pos"];
+                            if (posAttribute != null)
                             {
                                 // Convert.ToInt32 throws on a non-numeric pos attribute. Nothing
                                 // here catches it.
-                                tagmenu.nPos = Convert.ToInt32(attribute.Value);
+                                tagmenu.nPos = Convert.ToInt32(posAttribute.Value);
                             }
                             m_MenuList.Add(tagmenu);
                             iPos++;
@@ -106,13 +105,12 @@ namespace Lorraria.DMM
                 return;
             }
             m_strCurrentMode = strMode;
-            string str = strMode;
+            string strNodeName = strMode;
             if (strMode == "FRES")
             {
-                str = "RES";
+                strNodeName = "RES";
             }
-            string xpath = "/MENU/" + str;
-            XmlElement element = (XmlElement)m_XmlRoot.SelectSingleNode(xpath);
+            XmlElement element = (XmlElement)m_XmlRoot.SelectSingleNode("/MENU/" + strNodeName);
             if (element != null)
             {
                 m_CurrentElement = element;
@@ -127,8 +125,7 @@ namespace Lorraria.DMM
             {
                 return;
             }
-            string str = "/MENU/" + strValue;
-            XmlElement element = (XmlElement)m_XmlRoot.SelectSingleNode(str);
+            XmlElement element = (XmlElement)m_XmlRoot.SelectSingleNode("/MENU/" + strValue);
             if (element != null)
             {
                 m_CurrentElement = element;
@@ -151,8 +148,7 @@ namespace Lorraria.DMM
                 if (!strCurMode.Equals(strMode))
                 {
                     m_pDeviceProxy.SwitchMode(strMode);
-                    string resultStr = m_pDeviceProxy.GetCurrentMeasMode();
-                    GenMenuByMode(resultStr);
+                    GenMenuByMode(m_pDeviceProxy.GetCurrentMeasMode());
                     ResetSettings();
                     return true;
                 }
@@ -205,7 +201,7 @@ namespace Lorraria.DMM
 
         /// <summary>
         /// Handles soft key nPos (1 to 6). Returns false only when a running data log blocks the
-        /// selected item. A null current menu, an out-of-range key, or a disabled item (bFlag
+        /// selected item. A null current menu, an out-of-range key, or a disabled item (bEnabled
         /// false) clears the ID so the press does nothing.
         /// </summary>
         public bool GenMenuByF(int nPos, bool bIsDataLogRunning)
@@ -220,13 +216,13 @@ namespace Lorraria.DMM
                 m_pCurrentElementForID = null;
                 return true;
             }
-            string strTemp = "";
-            bool bFlag = false;
+            string strSelectedName = "";
+            bool bFound = false;
             for (int i = 0; i < m_MenuList.Count; i++)
             {
                 if (m_MenuList[i].nPos == nPos)
                 {
-                    if (m_MenuList[i].bFlag)
+                    if (m_MenuList[i].bEnabled)
                     {
                         if (m_CurrentElement.ChildNodes.Count > 0)
                         {
@@ -234,14 +230,14 @@ namespace Lorraria.DMM
                             // element has no non-element children (comments, text) before the
                             // match, because GenMenuList skips those when building the list.
                             m_CurrentElement = (XmlElement)m_CurrentElement.ChildNodes[i];
-                            strTemp = m_MenuList[i].strName;
-                            bFlag = true;
+                            strSelectedName = m_MenuList[i].strName;
+                            bFound = true;
                             break;
                         }
                     }
                 }
             }
-            if ((m_CurrentElement != null) && (bFlag != false))
+            if ((m_CurrentElement != null) && bFound)
             {
                 m_pCurrentElementForID = m_CurrentElement;
                 // While a data log is running, only the item with menu ID 93 may open. Any other
@@ -263,7 +259,7 @@ namespace Lorraria.DMM
                 m_CurrentElement = (XmlElement)m_CurrentElement.ParentNode;
                 // A leaf named Back (in either language) goes up one more level: first from the
                 // leaf to its menu, then from that menu to the one above.
-                if ((strTemp == "Back") || (strTemp == "返回"))
+                if ((strSelectedName == "Back") || (strSelectedName == "返回"))
                 {
                     m_CurrentElement = (XmlElement)m_CurrentElement.ParentNode;
                     GenMenuList();
@@ -342,17 +338,17 @@ namespace Lorraria.DMM
             int nParentID = GetCurrentParentMenuID();
             if (nParentID == 11)
             {
-                int nValue = 0;
-                m_nSelected = m_pDeviceProxy.GetInputImpedance(ref nValue);
+                int nImpedanceCount = 0;
+                m_nSelected = m_pDeviceProxy.GetInputImpedance(ref nImpedanceCount);
                 // The Count check only guards the disable branch. With fewer than two items the
                 // else branch still indexes item 1 and throws.
-                if ((nValue == 1) && (m_MenuList.Count >= 2))
+                if ((nImpedanceCount == 1) && (m_MenuList.Count >= 2))
                 {
-                    m_MenuList[1].bFlag = false;
+                    m_MenuList[1].bEnabled = false;
                 }
                 else
                 {
-                    m_MenuList[1].bFlag = true;
+                    m_MenuList[1].bEnabled = true;
                 }
             }
             else if (nParentID == 18)
@@ -512,10 +508,10 @@ namespace Lorraria.DMM
         /// </summary>
         public string GetMenuPath()
         {
-            string str = "";
+            string strPath = "";
             if (m_CurrentElement == null)
             {
-                return str;
+                return strPath;
             }
             for (XmlElement element = m_CurrentElement; element.Name != "MENU"; element = (XmlElement)element.ParentNode)
             {
@@ -532,16 +528,16 @@ namespace Lorraria.DMM
                 {
                     Console.WriteLine("EXCEPTION: XML Node Exception. " + ex.Message);
                 }
-                if (str.Length != 0)
+                if (strPath.Length != 0)
                 {
-                    str = name + "/" + str;
+                    strPath = name + "/" + strPath;
                 }
                 else
                 {
-                    str = name;
+                    strPath = name;
                 }
             }
-            return str;
+            return strPath;
         }
 
         /// <summary>
@@ -585,15 +581,15 @@ namespace Lorraria.DMM
             {
                 return;
             }
-            int nMeasType = m_pDeviceProxy.StatType;
-            if ((nMeasType >= 0) && (nMeasType <= 3))
+            int nStatType = m_pDeviceProxy.StatType;
+            if ((nStatType >= 0) && (nStatType <= 3))
             {
                 if (bFlag)
                 {
                     if (m_pDeviceProxy.GetCalcStartOrStop("AVER"))
                     {
-                        m_nSelected = nMeasType + 1;
-                        m_pDeviceProxy.DataSourceIndex = (tagDataSourceIndex)(1 + nMeasType);
+                        m_nSelected = nStatType + 1;
+                        m_pDeviceProxy.DataSourceIndex = (tagDataSourceIndex)(1 + nStatType);
                         return;
                     }
                     else
@@ -604,8 +600,8 @@ namespace Lorraria.DMM
                 }
                 else
                 {
-                    m_nSelected = nMeasType + 1;
-                    m_pDeviceProxy.DataSourceIndex = (tagDataSourceIndex)(1 + nMeasType);
+                    m_nSelected = nStatType + 1;
+                    m_pDeviceProxy.DataSourceIndex = (tagDataSourceIndex)(1 + nStatType);
                     return;
                 }
             }
@@ -642,9 +638,9 @@ namespace Lorraria.DMM
         /// </summary>
         private void SetInputImpedanceSelectedPos()
         {
-            int nMaxLimitedFreqIndex = 0;
-            m_nSelected = m_pDeviceProxy.GetInputImpedance(ref nMaxLimitedFreqIndex);
-            if (m_nSelected > nMaxLimitedFreqIndex)
+            int nImpedanceCount = 0;
+            m_nSelected = m_pDeviceProxy.GetInputImpedance(ref nImpedanceCount);
+            if (m_nSelected > nImpedanceCount)
             {
                 m_nSelected = 0;
             }
@@ -658,8 +654,7 @@ namespace Lorraria.DMM
         {
             if (strValue.Length > 0)
             {
-                char ch = strValue[0];
-                if (!ch.Equals('+') && !strValue[0].Equals('-'))
+                if (!strValue[0].Equals('+') && !strValue[0].Equals('-'))
                 {
                     strValue = "+" + strValue;
                 }
@@ -1030,8 +1025,7 @@ namespace Lorraria.DMM
                     }
                 case 0x47:
                     {
-                        string strTempValue = m_pDeviceProxy.StrEditValue.Trim();
-                        m_pDeviceProxy.SetCalibrationOnorOff(strTempValue);
+                        m_pDeviceProxy.SetCalibrationOnorOff(m_pDeviceProxy.StrEditValue.Trim());
                         SwitchCaliOnOff();
                         return;
                     }
@@ -1123,10 +1117,10 @@ namespace Lorraria.DMM
                     return;
                 case 0x5e:
                     {
-                        double value = 0.0;
-                        if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref value))
+                        double dDelayTime = 0.0;
+                        if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dDelayTime))
                         {
-                            m_pDeviceProxy.SetDataLogDelayTime(value);
+                            m_pDeviceProxy.SetDataLogDelayTime(dDelayTime);
                         }
                         return;
                     }

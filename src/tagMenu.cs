@@ -8,7 +8,7 @@ namespace Lorraria.DMM
     {
         public string strName;
         public int nPos;
-        public bool bFlag;
+        public bool bEnabled;
         /// <summary>
         /// Defaults give an empty label at position zero, enabled unless cleared.
         /// </summary>
@@ -16,7 +16,7 @@ namespace Lorraria.DMM
         {
             strName = "";
             nPos = 0;
-            bFlag = true;
+            bEnabled = true;
         }
     }
 }
