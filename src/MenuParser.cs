@@ -663,9 +663,8 @@ namespace Lorraria.DMM
         }
 
         /// <summary>
-        /// Runs the action for a menu ID from the XML. Numbers are written as hex or decimal, but
-        /// each case is one fixed ID. The font size is reset first, and some cases raise it for
-        /// long text.
+        /// Runs the action for a menu ID from the XML. The font size is reset first, and some cases
+        /// raise it for long text.
         /// </summary>
         public void OnCommand(int nID)
         {
@@ -736,12 +735,11 @@ namespace Lorraria.DMM
                     SwitchStatType(2);
                     SetStatTypeSelectedPos(false);
                     return;
-                // 0x10 to 0x11: hex IDs 16 and 17 continue the decimal sequence.
-                case 0x10:
+                case 16:
                     SwitchStatType(3);
                     SetStatTypeSelectedPos(false);
                     return;
-                case 0x11:
+                case 17:
                     m_pDeviceProxy.SetCalcModeAndStartOrStop("AVER");
                     SetStatTypeSelectedPos(false);
                     SwitchStartStop("AVER");
@@ -750,7 +748,7 @@ namespace Lorraria.DMM
                         m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
                     }
                     return;
-                case 0x12:
+                case 18:
                     {
                         SwitchStartStop("LIM");
                         m_pDeviceProxy.Limited = true;
@@ -765,7 +763,7 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x13:
+                case 19:
                     m_pDeviceProxy.Limited = false;
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
@@ -783,10 +781,10 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.Keyboard = true;
                     m_pDeviceProxy.UnitExchange = true;
                     return;
-                case 0x15:
+                case 21:
                     SwitchStartStop("DB");
                     return;
-                case 0x16:
+                case 22:
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.SelectionStart = 0;
@@ -795,27 +793,27 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.UnitExchange = true;
                     m_pDeviceProxy.dBmChange = true;
                     return;
-                case 0x17:
+                case 23:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_DBM;
                     return;
-                case 0x18:
+                case 24:
                     m_pDeviceProxy.SetDBMVaule(0);
                     return;
-                case 0x19:
+                case 25:
                     m_pDeviceProxy.SetDBMVaule(1);
                     return;
-                case 0x1a:
+                case 26:
                     SwitchStartStop("NULL");
                     return;
-                case 0x1b:
+                case 27:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_NULL;
                     return;
-                case 0x1c:
+                case 28:
                     m_pDeviceProxy.SetCalcModeAndStartOrStop("NULL");
                     SwitchStartStop("NULL");
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
                     return;
-                case 0x1d:
+                case 29:
                     m_pDeviceProxy.SetCalcModeAndStartOrStop("LIM");
                     SwitchStartStop("LIM");
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
@@ -825,53 +823,53 @@ namespace Lorraria.DMM
                     SwitchStartStop("DB");
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
                     return;
-                case 0x1f:
+                case 31:
                     m_pDeviceProxy.SetCalcModeAndStartOrStop("DBM");
                     SwitchStartStop("DBM");
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
                     return;
-                case 0x20:
+                case 32:
                     SwitchStartStop("DBM");
                     return;
-                case 0x21:
+                case 33:
                     m_pDeviceProxy.SetAutoRange();
                     return;
-                case 0x22:
+                case 34:
                     m_pDeviceProxy.SetInputImpedance(false);
                     SetInputImpedanceSelectedPos();
                     return;
-                case 0x23:
+                case 35:
                     m_pDeviceProxy.SetInputImpedance(true);
                     SetInputImpedanceSelectedPos();
                     return;
-                case 0x24:
+                case 36:
                     m_nSelected = m_pDeviceProxy.GetBandWidth();
                     return;
-                case 0x25:
+                case 37:
                     m_pDeviceProxy.SetBandWidth(3);
                     m_nSelected = m_pDeviceProxy.GetBandWidth();
                     return;
-                case 0x26:
+                case 38:
                     m_pDeviceProxy.SetBandWidth(20);
                     m_nSelected = m_pDeviceProxy.GetBandWidth();
                     return;
-                case 0x27:
+                case 39:
                     m_pDeviceProxy.SetBandWidth(200);
                     m_nSelected = m_pDeviceProxy.GetBandWidth();
                     return;
                 case 40:
                     m_pDeviceProxy.SetEditValueIncrement();
                     return;
-                case 0x29:
+                case 41:
                     m_pDeviceProxy.SetEditValueDecrement();
                     return;
-                case 0x2a:
+                case 42:
                     m_pDeviceProxy.SetEditValueRight();
                     return;
-                case 0x2b:
+                case 43:
                     m_pDeviceProxy.SetEditValueLeft();
                     return;
-                case 0x2c:
+                case 44:
                     {
                         double dLowerValue = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dLowerValue))
@@ -880,7 +878,7 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x2d:
+                case 45:
                     {
                         double dUpperValue = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dUpperValue))
@@ -889,7 +887,7 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x2e:
+                case 46:
                     {
                         double dBValue = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dBValue))
@@ -898,10 +896,10 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x2f:
+                case 47:
                     m_pDeviceProxy.StrContRes = m_pDeviceProxy.StrEditValue;
                     return;
-                case 0x30:
+                case 48:
                     m_pDeviceProxy.SelectionStart = 0;
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.Keyboard = true;
@@ -910,7 +908,7 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.StrContRes;
                     return;
-                case 0x31:
+                case 49:
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.Keyboard = true;
                     m_pDeviceProxy.CharKeyboard = true;
@@ -921,29 +919,29 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.CurrentFontSize = 60;
                     SwitchCaliOnOff();
                     return;
-                case 0x33:
+                case 51:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.GetCalibrationCount().ToString();
                     return;
-                case 0x34:
+                case 52:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.GetCalibrationInfo();
                     m_pDeviceProxy.CurrentFontSize = 25;
                     return;
-                // This case and 0x49 and 0x4f use break instead of return. They still leave the
+                // This case and 73 and 79 use break instead of return. They still leave the
                 // switch with no further work.
-                case 0x35:
+                case 53:
                     m_nSelected = m_pDeviceProxy.GetBeeperState() ? 1 : 2;
                     break;
-                case 0x36:
+                case 54:
                     m_pDeviceProxy.SetBeeperState(true);
                     m_nSelected = m_pDeviceProxy.GetBeeperState() ? 1 : 2;
                     return;
-                case 0x37:
+                case 55:
                     m_pDeviceProxy.SetBeeperState(false);
                     m_nSelected = m_pDeviceProxy.GetBeeperState() ? 1 : 2;
                     return;
-                case 0x38:
+                case 56:
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.Keyboard = true;
                     m_pDeviceProxy.UnitExchange = false;
@@ -952,17 +950,17 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.StrEditValue = "000.000.000.000";
                     m_pDeviceProxy.CurrentFontSize = 45;
                     return;
-                case 0x39:
+                case 57:
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.GetFirstErrorInfo();
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.CurrentFontSize = 25;
                     return;
-                case 0x3a:
+                case 58:
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.GetFirmwareVersion();
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.CurrentFontSize = 25;
                     return;
-                case 0x3b:
+                case 59:
                     m_pDeviceProxy.SetTriggerExt(true);
                     m_nSelected = m_pDeviceProxy.GetTriggerExt();
                     return;
@@ -970,19 +968,19 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.SetTriggerExt(false);
                     m_nSelected = m_pDeviceProxy.GetTriggerExt();
                     return;
-                case 0x3d:
+                case 61:
                     m_pDeviceProxy.SetTriggerMode(tagTriggerMode.TRIG_EXT);
                     m_pDeviceProxy.SetTriggerOnly();
                     return;
-                case 0x3e:
+                case 62:
                     m_pDeviceProxy.SetTriggerVMC(true);
                     m_nSelected = m_pDeviceProxy.GetTriggerVMC();
                     return;
-                case 0x3f:
+                case 63:
                     m_pDeviceProxy.SetTriggerVMC(false);
                     m_nSelected = m_pDeviceProxy.GetTriggerVMC();
                     return;
-                case 0x40:
+                case 64:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.FormatIntToString(m_pDeviceProxy.GetTriggerSampleCount(), 5, "");
                     m_pDeviceProxy.Selected = true;
@@ -992,7 +990,7 @@ namespace Lorraria.DMM
                     // Largest sample count that can be typed in.
                     m_pDeviceProxy.SettingMaximumValue = 50000.0;
                     return;
-                case 0x41:
+                case 65:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.Keyboard = true;
@@ -1001,10 +999,10 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.SupportMaxValue = true;
                     m_pDeviceProxy.SettingMaximumValue = 3600.0;
                     return;
-                case 0x43:
+                case 67:
                     m_pDeviceProxy.SetTriggerMode(tagTriggerMode.TRIG_IMM);
                     return;
-                case 0x45:
+                case 69:
                     {
                         double dTempValue = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dTempValue))
@@ -1023,40 +1021,40 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x47:
+                case 71:
                     {
                         m_pDeviceProxy.SetCalibrationOnorOff(m_pDeviceProxy.StrEditValue.Trim());
                         SwitchCaliOnOff();
                         return;
                     }
-                case 0x48:
+                case 72:
                     if (!m_pDeviceProxy.GetCalcStartOrStop("AVER"))
                     {
                         m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_READ;
                     }
                     return;
-                case 0x49:
+                case 73:
                     m_nSelected = m_pDeviceProxy.GetTempSensorTypeIndex();
                     break;
-                case 0x4a:
-                case 0x4b:
-                case 0x4c:
-                case 0x4d:
-                case 0x4e:
+                case 74:
+                case 75:
+                case 76:
+                case 77:
+                case 78:
                     {
-                        // IDs 74 to 78 map to sensor indexes 0 to 4. For example, 0x4c (76) gives
+                        // IDs 74 to 78 map to sensor indexes 0 to 4. For example, 76 gives
                         // index 2.
                         int nTempTypeIndex = nID - 74;
                         m_pDeviceProxy.SetCurrentTempSensorType(nTempTypeIndex);
                         m_nSelected = m_pDeviceProxy.GetTempSensorTypeIndex();
                         return;
                     }
-                case 0x4f:
+                case 79:
                     m_nSelected = m_pDeviceProxy.GetCurrentTempUnit();
                     break;
                 case 80:
-                case 0x51:
-                case 0x52:
+                case 81:
+                case 82:
                     {
                         // IDs 80 to 82 map to temperature unit indexes 0 to 2.
                         int nTempUnitIndex = nID - 80;
@@ -1064,27 +1062,27 @@ namespace Lorraria.DMM
                         m_nSelected = m_pDeviceProxy.GetCurrentTempUnit();
                         return;
                     }
-                case 0x53:
+                case 83:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_LOG_RATE;
                     return;
-                case 0x54:
+                case 84:
                     m_pDeviceProxy.SetPrevNextDataLogRate(false);
                     return;
-                case 0x55:
+                case 85:
                     m_pDeviceProxy.SetPrevNextDataLogRate(true);
                     return;
-                case 0x56:
+                case 86:
                     m_nSelected = m_pDeviceProxy.GetDataLogStartMode();
                     return;
-                case 0x57:
+                case 87:
                     m_pDeviceProxy.SetDataLogStartMode(true);
                     m_nSelected = m_pDeviceProxy.GetDataLogStartMode();
                     return;
-                case 0x58:
+                case 88:
                     m_pDeviceProxy.SetDataLogStartMode(false);
                     m_nSelected = m_pDeviceProxy.GetDataLogStartMode();
                     return;
-                case 0x59:
+                case 89:
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.Selected = true;
                     m_pDeviceProxy.Keyboard = true;
@@ -1096,7 +1094,7 @@ namespace Lorraria.DMM
                 case 90:
                     m_nSelected = m_pDeviceProxy.GetDataLogStopMode();
                     return;
-                case 0x5b:
+                case 91:
                     m_pDeviceProxy.SetDataLogStopTIMAndCounterMode(true);
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.Selected = true;
@@ -1104,7 +1102,7 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.GetDataLogStopTimeString();
                     m_pDeviceProxy.UnitExchange = false;
                     return;
-                case 0x5c:
+                case 92:
                     m_pDeviceProxy.SetDataLogStopTIMAndCounterMode(false);
                     m_pDeviceProxy.DataSourceIndex = tagDataSourceIndex.DATA_EDIT;
                     m_pDeviceProxy.Selected = true;
@@ -1112,10 +1110,10 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.StrEditValue = m_pDeviceProxy.FormatIntToString((int)m_pDeviceProxy.GetDataLogStopCount(), 7, null);
                     m_pDeviceProxy.UnitExchange = false;
                     return;
-                case 0x5d:
+                case 93:
                     m_pDeviceProxy.SetDataLogRun();
                     return;
-                case 0x5e:
+                case 94:
                     {
                         double dDelayTime = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dDelayTime))
@@ -1124,7 +1122,7 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x5f:
+                case 95:
                     {
                         double dStopTime = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dStopTime))
@@ -1133,7 +1131,7 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x60:
+                case 96:
                     {
                         double dStopCount = 0.0;
                         if (m_pDeviceProxy.GetDoubleDataFromEditValue(ref dStopCount))
@@ -1142,36 +1140,36 @@ namespace Lorraria.DMM
                         }
                         return;
                     }
-                case 0x62:
+                case 98:
                     m_nSelected = m_pDeviceProxy.GetTriggerExt();
                     return;
-                case 0x63:
+                case 99:
                     m_nSelected = m_pDeviceProxy.GetTriggerVMC();
                     return;
                 case 100:
                     m_pDeviceProxy.CurrentViewMode = tagViewMode.DATALOG_VIEW_INFO_MODE;
                     return;
-                case 0x65:
+                case 101:
                     // The list view starts again from the first record each time it opens.
                     m_pDeviceProxy.CurrentDataLogStartPos = 1;
                     m_pDeviceProxy.CurrentViewMode = tagViewMode.DATALOG_VIEW_LIST_MODE;
                     return;
-                case 0x66:
+                case 102:
                     m_pDeviceProxy.SetPrevNextDataLogListData(true);
                     return;
-                case 0x67:
+                case 103:
                     m_pDeviceProxy.SetPrevNextDataLogListData(false);
                     return;
-                case 0x68:
+                case 104:
                     m_pDeviceProxy.CurrentViewMode = tagViewMode.DATALOG_VIEW_GRAPH_MODE;
                     return;
-                case 0x69:
+                case 105:
                     m_pDeviceProxy.CurrentViewMode = tagViewMode.DATALOG_VIEW_INFO_MODE;
                     m_pDeviceProxy.IsStartSaveData = true;
                     m_pDeviceProxy.RestartFrameTimer = true;
                     m_pDeviceProxy.StartSaveDataLogData();
                     return;
-                case 0x6a:
+                case 106:
                     m_pDeviceProxy.CurrentViewMode = tagViewMode.COMMON_VIEW_MODE;
                     // Leaving the data-log views rebuilds the DATA menu and resets settings before
                     // the buffers are released.
@@ -1180,46 +1178,46 @@ namespace Lorraria.DMM
                     m_pDeviceProxy.RestartFrameTimer = true;
                     m_pDeviceProxy.DisposeArraySpace();
                     return;
-                case 0x6b:
+                case 107:
                     GenMenuByMode(m_pDeviceProxy.GetCurrentMode());
                     return;
-                case 0x6c:
+                case 108:
                     GenMenuByMode(m_pDeviceProxy.GetCurrentMode());
                     return;
-                case 0x6d:
+                case 109:
                     m_nSelected = m_pDeviceProxy.GetCurrentDisplayIndex();
                     return;
-                case 0x6e:
+                case 110:
                     m_pDeviceProxy.SetDisplayStatus(true);
                     m_nSelected = m_pDeviceProxy.GetCurrentDisplayIndex();
                     return;
-                case 0x6f:
+                case 111:
                     m_pDeviceProxy.SetDisplayStatus(false);
                     m_nSelected = m_pDeviceProxy.GetCurrentDisplayIndex();
                     return;
-                case 0x70:
+                case 112:
                     m_pDeviceProxy.ShowUpgradeTips = false;
                     m_pDeviceProxy.ShowUpgradeProcess = true;
                     m_pDeviceProxy.IsUseCommComboBox = false;
                     m_pDeviceProxy.StartUpgradeFirmware();
                     return;
-                case 0x71:
+                case 113:
                     GenMenuByMode(m_pDeviceProxy.GetCurrentMode());
                     m_pDeviceProxy.ShowUpgradeTips = false;
                     m_pDeviceProxy.ShowUpgradeResult = false;
                     m_pDeviceProxy.IsUseCommComboBox = true;
                     return;
-                case 0x72:
+                case 114:
                     // Language highlight: 1 for Chinese, 2 for English.
                     m_nSelected = (m_pDeviceProxy.SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE) ? 1 : 2;
                     return;
-                case 0x73:
+                case 115:
                     m_pDeviceProxy.SystemLanguage = tagSystemLanguage.SYSTEM_LANG_CHINESE;
                     m_nSelected = (m_pDeviceProxy.SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE) ? 1 : 2;
                     // Labels are rebuilt at once so the soft keys switch to the new language.
                     GenMenuList();
                     return;
-                case 0x74:
+                case 116:
                     m_pDeviceProxy.SystemLanguage = tagSystemLanguage.SYSTEM_LANG_ENGLISH;
                     m_nSelected = (m_pDeviceProxy.SystemLanguage == tagSystemLanguage.SYSTEM_LANG_CHINESE) ? 1 : 2;
                     GenMenuList();
