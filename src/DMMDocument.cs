@@ -191,11 +191,11 @@ namespace Lorraria.DMM
                             // dB and dBm apply only while the math function is on. If the mode is
                             // one of them but calc is off, the reading falls through to normal
                             // formatting.
-                            if (strCalcMode.ToUpper() == "DB".ToUpper() && bCalcState != false)
+                            if (strCalcMode.ToUpper() == "DB" && bCalcState)
                             {
                                 strDataSource = m_pDeviceProxy.FormatDoubleToStringFordBAnddBmRead(dData, "dB");
                             }
-                            else if (strCalcMode.ToUpper() == "DBM".ToUpper() && bCalcState != false)
+                            else if (strCalcMode.ToUpper() == "DBM" && bCalcState)
                             {
                                 strDataSource = m_pDeviceProxy.FormatDoubleToStringFordBAnddBmRead(dData, "dBm");
                             }
@@ -361,7 +361,7 @@ namespace Lorraria.DMM
             this.m_pMenu = pMenu;
         }
 
-        public System.Collections.Generic.List<tagMenu> GetCurrentMenuList() 
+        public List<tagMenu> GetCurrentMenuList() 
         {
             if (m_pMenu != null)
             {
@@ -373,7 +373,7 @@ namespace Lorraria.DMM
             }
         }
         
-        public System.Collections.Generic.List<int> GetCurrentTerminals() 
+        public List<int> GetCurrentTerminals() 
         {
             if (m_pDeviceProxy != null)
             {
@@ -729,7 +729,7 @@ namespace Lorraria.DMM
             }
         }
 
-        public System.Collections.Generic.List<System.Windows.Point> GetGraphDataList()
+        public List<Point> GetGraphDataList()
         {
             if (m_pDeviceProxy != null)
             {
@@ -831,11 +831,11 @@ namespace Lorraria.DMM
         /// <summary>
         /// Forwards the refresh to the bound window, and does nothing if none is bound.
         /// </summary>
-        public void UpdateView(bool bFlag) 
+        public void UpdateView(bool bOnline) 
         {
             if (this.m_pWindow != null)
             {
-                m_pWindow.Update(bFlag);
+                m_pWindow.Update(bOnline);
             }
         }
     }

@@ -38,7 +38,7 @@ namespace Lorraria.DMM
             const int nYCoodinate = 12;
             const int nHeight = 105;
 
-            Point pointStart, pointEnd = new Point();
+            Point pointCurrent, pointPrev = new Point();
 
             for (int i = 0; i < m_fDataArray.Length; i++)
             {
@@ -47,14 +47,14 @@ namespace Lorraria.DMM
                 nDataValue = (int)(m_fDataArray[i] * nHeight);
                 nDataValue = nHeight - nDataValue + nYCoodinate;
 
-                pointStart = new Point(nStartPos, nDataValue);
-                drawingContext.DrawEllipse(scrBrush, pen, pointStart, 1, 1);
+                pointCurrent = new Point(nStartPos, nDataValue);
+                drawingContext.DrawEllipse(scrBrush, pen, pointCurrent, 1, 1);
                 if (i != 0)
                 {
                     // Joins each point to the one before, so the first point has no line.
-                    drawingContext.DrawLine(pen, pointEnd, pointStart);
+                    drawingContext.DrawLine(pen, pointPrev, pointCurrent);
                 }
-                pointEnd = pointStart;
+                pointPrev = pointCurrent;
                 // Points start at x 70 and step 3 units, so 100 samples span x 70 to 367.
                 nStartPos = nStartPos + 3;
             }

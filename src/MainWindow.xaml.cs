@@ -20,7 +20,7 @@ namespace Lorraria.DMM
         /// <summary>
         /// Signature used to marshal Update onto the UI dispatcher.
         /// </summary>
-        public delegate void NextPrimeDelegate(bool bFlag);
+        public delegate void UpdateDelegate(bool bOnline);
         
         [DllImport("user32.dll",CharSet = CharSet.Auto, ExactSpelling = true)]
         public static extern short GetKeyState(int keyCode);
@@ -165,14 +165,14 @@ namespace Lorraria.DMM
                 else if ((int)args.Key >= (int)Key.A && (int)args.Key <= (int)Key.Z && m_pDocement.GetCurrentCharKeyboard())
                 {
                     //字母键：A - Z
-                    int nCapValue = DMM.MainWindow.GetKeyState(VK_CAPITAL);
-                    int nShiftValue = DMM.MainWindow.GetKeyState(VK_SHIFT);
+                    int nCapValue = GetKeyState(VK_CAPITAL);
+                    int nShiftValue = GetKeyState(VK_SHIFT);
 
                     // GetKeyState sets the high bit while a key is held, which gives a negative
                     // short. The low bit is the toggle. So Caps Lock reads as on only when it is
                     // toggled and not being held (value 1).
-                    Boolean bCap = nCapValue > 0 ? true : false;
-                    Boolean bShift = nShiftValue < 0 ? true : false;
+                    Boolean bCap = nCapValue > 0;
+                    Boolean bShift = nShiftValue < 0;
 
                     String strValue = "";
                     
@@ -570,10 +570,8 @@ namespace Lorraria.DMM
 
         public String GetSoftwareVersion()
         {
-            Assembly assem = Assembly.GetEntryAssembly();
             // Reports this program's assembly version, not the instrument's.
-            String strRetValue = assem.GetName().Version.ToString();
-            return strRetValue;
+            return Assembly.GetEntryAssembly().GetName().Version.ToString();
         }
 
         public String GetFirmwareVersion()
@@ -633,14 +631,14 @@ namespace Lorraria.DMM
             }
         }
 
-        public void Update(bool bFlag)
+        public void Update(bool bOnline)
         {
             try
             {
                 // Update may be called from a non-UI thread. Invoke is synchronous and marshals
                 // the refresh onto the UI thread. Any failure, including one thrown inside
                 // UpdateProxy, is only written to the console.
-                Dispatcher.Invoke((NextPrimeDelegate)UpdateProxy, bFlag);
+                Dispatcher.Invoke((UpdateDelegate)UpdateProxy, bOnline);
             }
             catch (System.Exception ex)
             {
@@ -648,7 +646,7 @@ namespace Lorraria.DMM
             }
         }
 
-        public void UpdateProxy(bool bFlag)
+        public void UpdateProxy(bool bOnline)
         {
             if (m_pDocement == null)
             {
@@ -658,8 +656,8 @@ namespace Lorraria.DMM
             // Set true when the new online flag differs from the previous update's.
             // UpdateCommonView then forces a full status refresh even while a datalog or progress
             // bar is running.
-            m_bIsSwitchOnline = (bFlag != m_bIsOnline) ? true : false;
-            m_bIsOnline = bFlag;
+            m_bIsSwitchOnline = (bOnline != m_bIsOnline);
+            m_bIsOnline = bOnline;
             SwitchPowerOnOff(m_bIsOnline);
           
             // Language is re-read on every update, so all UI strings follow the instrument's
@@ -680,7 +678,7 @@ namespace Lorraria.DMM
             }
             // Runs on every update, even when the view mode did not change, so the shown view
             // keeps refreshing.
-            this.UpdateView(pViewMode, bFlag);
+            this.UpdateView(pViewMode, bOnline);
             
             this.UpdateCommMode();
             this.SwitchShiftStyle();
@@ -734,12 +732,12 @@ namespace Lorraria.DMM
             }
         }
 
-        private void UpdateView(tagViewMode pViewMode, bool bFlag)
+        private void UpdateView(tagViewMode pViewMode, bool bOnline)
         {
             switch (pViewMode)
             {
                 case tagViewMode.COMMON_VIEW_MODE:
-                    this.UpdateCommonView(bFlag);
+                    this.UpdateCommonView(bOnline);
                     break;
                 case tagViewMode.DATALOG_VIEW_INFO_MODE:
                     this.UpdateDataLogInfoView();
@@ -756,7 +754,7 @@ namespace Lorraria.DMM
             }
         }
 
-        private void UpdateCommonView(Boolean bFlag)
+        private void UpdateCommonView(Boolean bOnline)
         {
             if (m_pDocement == null)
             {
@@ -766,7 +764,7 @@ namespace Lorraria.DMM
             //升级
             if (m_pDocement.GetCurrentShowUpgradeProcess())
             {
-                this.UpdateDataArea(bFlag);
+                this.UpdateDataArea(bOnline);
                 return;   
             }
 
@@ -779,7 +777,7 @@ namespace Lorraria.DMM
             this.tb_running_slow.Text = "";
 
             ////////数据采集刷新或仪表显示进度条////////
-            this.UpdateDataArea(bFlag);
+            this.UpdateDataArea(bOnline);
 
             // Also refreshes when offline or just switched, so stale status is cleared at once.
             if (!m_bIsOnline || m_bIsSwitchOnline || (m_pDocement.GetCurrentDataLogIsRunning() == false && m_pDocement.GetCurrentShowProgressBar() == false))//数据采集会中断通讯导致闪屏↓，这里判断只有通讯在线且数据采集结束情况给出刷新
@@ -958,7 +956,7 @@ namespace Lorraria.DMM
             }
         }
 
-        private void UpdateData(Boolean bFlag)
+        private void UpdateData(Boolean bOnline)
         {
             if (m_pDocement == null)
             {
@@ -1024,7 +1022,7 @@ namespace Lorraria.DMM
 
                     // Measurement font size comes from the instrument. The fixed 26.667 size is
                     // only for the message texts above.
-                    tb_data.FontSize = (double)m_pDocement.GetCurrentFontSize();
+                    tb_data.FontSize = m_pDocement.GetCurrentFontSize();
                     String strDataSource = m_pDocement.GetCurrentDataSource();
                     // The asterisk is shown only when both document flags are set. It is cleared
                     // again by UpdateCommonView before each refresh.
@@ -1095,7 +1093,7 @@ namespace Lorraria.DMM
             
         }
 
-        private void UpdateDataArea(bool bFlag)
+        private void UpdateDataArea(bool bOnline)
         {
             if (m_pDocement == null)
             {
@@ -1119,7 +1117,7 @@ namespace Lorraria.DMM
                     common_canvas.Children.Add(tb_data);
                 }
                 tb_common_progress_value.Visibility = Visibility.Hidden;
-                this.UpdateData(bFlag);
+                this.UpdateData(bOnline);
             }//显示进度条
             else
             {
@@ -1165,22 +1163,21 @@ namespace Lorraria.DMM
             }
             else
             {
-                List<tagMenu> menus = new List<tagMenu>();
-                menus = m_pDocement.GetCurrentMenuList();
+                List<tagMenu> menus = m_pDocement.GetCurrentMenuList();
 
                 // The list is walked once, in step with the slots 1 to 6. This assumes entries are
                 // ordered by nPos. An entry whose nPos is lower than the current slot is never
                 // matched and stops the later ones from matching too.
-                int p = 0;
+                int nMenuIndex = 0;
                 for (int i = 1; i <= 6; i++)
                 {
                     string tbx = "tb_menu" + i;
                     TextBox tb = (TextBox)(this.FindName(tbx));
                     if (tb != null)
                     {
-                        if (p < menus.Count)
+                        if (nMenuIndex < menus.Count)
                         {
-                            tagMenu menu = menus[p];
+                            tagMenu menu = menus[nMenuIndex];
                             // A matched entry with bEnabled false still takes its slot but shows no
                             // label.
                             if (i == menu.nPos)
@@ -1194,7 +1191,7 @@ namespace Lorraria.DMM
                                     tb.Text = "";
                                 }
 
-                                p++;
+                                nMenuIndex++;
                             }
                             else
                             {
@@ -1264,11 +1261,11 @@ namespace Lorraria.DMM
         {
             for (int i = 1; i <= 5; i++)
             {
-                string tbx = "img_terminal" + i;
-                Image tb = (Image)(this.FindName(tbx));
-                if (tb != null)
+                string strImgName = "img_terminal" + i;
+                Image img = (Image)(this.FindName(strImgName));
+                if (img != null)
                 {
-                    tb.Opacity = 0.2;
+                    img.Opacity = 0.2;
                 }
             }
         }
@@ -1289,22 +1286,21 @@ namespace Lorraria.DMM
             }
             
 
-            List<int> terminals = new List<int>();
-            terminals = m_pDocement.GetCurrentTerminals();
+            List<int> terminals = m_pDocement.GetCurrentTerminals();
             for (int i = 0; i < terminals.Count; i ++) 
             {
                 // Terminal numbers outside 1 to 5 find no image and are ignored.
-                String tbx = "img_terminal" + terminals[i];
+                String strImgName = "img_terminal" + terminals[i];
                 
-                Image tb = (Image)(this.FindName(tbx));
-                if (tb != null)
+                Image img = (Image)(this.FindName(strImgName));
+                if (img != null)
                 {
-                    tb.Opacity = 1.0;
+                    img.Opacity = 1.0;
                 }
             }
         }
 
-        private BitmapImage SetImageFromFile(String strPath)
+        private BitmapImage LoadImageFromFile(String strPath)
         {
             BitmapImage image = new BitmapImage();
             image.BeginInit();
@@ -1326,11 +1322,11 @@ namespace Lorraria.DMM
             // terminals in use; otherwise the rear panel image is shown.
             if (!this.m_bIsOnline || this.m_pDocement.GetCurrentAccessLocation())
             {
-                img_panel.Source = SetImageFromFile("Img/front.png");
+                img_panel.Source = LoadImageFromFile("Img/front.png");
             }
             else 
             {
-                img_panel.Source = SetImageFromFile("Img/rear.png");
+                img_panel.Source = LoadImageFromFile("Img/rear.png");
             }
         }
 
@@ -1338,12 +1334,12 @@ namespace Lorraria.DMM
         {
             if (m_bIsOnline)
             {
-                img_usb1.Source = SetImageFromFile("Img/usb1.png");
-                img_usb2.Source = SetImageFromFile("Img/usb-icon2.png");
+                img_usb1.Source = LoadImageFromFile("Img/usb1.png");
+                img_usb2.Source = LoadImageFromFile("Img/usb-icon2.png");
             }else
             {
-                img_usb1.Source = SetImageFromFile("Img/usb.png");
-                img_usb2.Source = SetImageFromFile("Img/usb-icon.png");
+                img_usb1.Source = LoadImageFromFile("Img/usb.png");
+                img_usb2.Source = LoadImageFromFile("Img/usb-icon.png");
             }
         }
 
@@ -1364,7 +1360,7 @@ namespace Lorraria.DMM
 
             if (bOn)
             {
-                img_power.Source = SetImageFromFile("Img/power.png");
+                img_power.Source = LoadImageFromFile("Img/power.png");
                 tb_ON.Foreground = orange;
                 tb_OFF.Foreground = blackgray;
 
@@ -1374,7 +1370,7 @@ namespace Lorraria.DMM
             }
             else 
             {
-                img_power.Source = SetImageFromFile("Img/power2.png");
+                img_power.Source = LoadImageFromFile("Img/power2.png");
                 tb_ON.Foreground = blackgray;
                 tb_OFF.Foreground = orange;
 

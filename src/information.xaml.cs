@@ -24,10 +24,10 @@ namespace Lorraria.DMM
 
             // The timer fires once at once, then each callback re-arms it for five seconds, so
             // ticks never overlap and the list refreshes without waiting.
-            m_pDispTimer = new System.Threading.Timer(new TimerCallback(OnDispatcherTimerEvent), null, 0, System.Threading.Timeout.Infinite);      
+            m_pDispTimer = new System.Threading.Timer(new TimerCallback(OnDispTimerEvent), null, 0, System.Threading.Timeout.Infinite);      
         }
 
-        private void OnDispatcherTimerEvent(object sender)
+        private void OnDispTimerEvent(object state)
         {
             // Runs on a thread-pool thread, so the list must be rebuilt on the UI thread through
             // the dispatcher; Invoke blocks until that is done.
@@ -102,19 +102,19 @@ namespace Lorraria.DMM
         /// </summary>
         private DataTable CreateAboutInfo()
         {
-            DataTable ip = new DataTable();
-            ip.Columns.Add("Name", typeof(string));
-            ip.Columns.Add("Version", typeof(string));
+            DataTable table = new DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Version", typeof(string));
 
             if (m_pMainWindow != null)
             {
-                ip.Rows.Add("软件版本", m_pMainWindow.GetSoftwareVersion());
-                ip.Rows.Add("设备序列号", m_pMainWindow.GetSerialNumber());
-                ip.Rows.Add("硬件版本", m_pMainWindow.GetHardwareVersion());
-                ip.Rows.Add("固件版本", m_pMainWindow.GetFirmwareVersion());
+                table.Rows.Add("软件版本", m_pMainWindow.GetSoftwareVersion());
+                table.Rows.Add("设备序列号", m_pMainWindow.GetSerialNumber());
+                table.Rows.Add("硬件版本", m_pMainWindow.GetHardwareVersion());
+                table.Rows.Add("固件版本", m_pMainWindow.GetFirmwareVersion());
             }
 
-            return ip;
+            return table;
         }
 
         private void tb_update_MouseDown(object sender, MouseButtonEventArgs e)
@@ -131,10 +131,10 @@ namespace Lorraria.DMM
         private void tb_help_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // The manual also sits one folder up, under doc; nothing happens if it is missing.
-            string str = AppDomain.CurrentDomain.BaseDirectory + @"..\doc\DMM6000_User_Manual.chm";
-            if (System.IO.File.Exists(str))
+            string strPath = AppDomain.CurrentDomain.BaseDirectory + @"..\doc\DMM6000_User_Manual.chm";
+            if (System.IO.File.Exists(strPath))
             {
-                System.Diagnostics.Process.Start(str); 
+                System.Diagnostics.Process.Start(strPath); 
             }
         }
     }
