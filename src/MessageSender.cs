@@ -56,8 +56,7 @@ namespace Lorraria.DMM
         /// </summary>
         public void SendMassage(tagMessageInfo Info)
         {
-            NewMessageEventArgs arg = new NewMessageEventArgs(Info);
-            OnNewMessage(arg);
+            OnNewMessage(new NewMessageEventArgs(Info));
         }
     }
 }

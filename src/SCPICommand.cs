@@ -177,20 +177,20 @@ namespace Lorraria.DMM
         /// <summary>
         /// 取得某种测试模式下，某个测试项目的命令行.
         /// </summary>
-        /// <param name="nMode">测试模式</param>
+        /// <param name="nCommandKind">命令种类</param>
         /// <param name="strMode">测试模式字符串</param>
         /// <returns>对应命令行字符串</returns>
-        public string GetCommand(int nMode, string strMode)
+        public string GetCommand(int nCommandKind, string strMode)
         {
-            // An out-of-range mode or item returns an empty string. For example, GetCommand(5,
+            // An out-of-range kind or mode returns an empty string. For example, GetCommand(5,
             // "CAP") gives "" because the resolution row has only six entries, while GetCommand(0,
             // "CAP") returns the function command.
-            if (nMode >= 0 && nMode < m_strCommand.Length)
+            if (nCommandKind >= 0 && nCommandKind < m_strCommand.Length)
             {
                 int nItem = FindDictionaryValue(strMode);
                 // The bound check is per row because rows have different lengths.
-                if (nItem >= 0 && nItem < m_strCommand[nMode].Length)
-                    return m_strCommand[nMode][nItem];
+                if (nItem >= 0 && nItem < m_strCommand[nCommandKind].Length)
+                    return m_strCommand[nCommandKind][nItem];
             }
             return "";
         }

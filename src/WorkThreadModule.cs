@@ -96,8 +96,7 @@ namespace Lorraria.DMM
             {
                 if (m_pQueue.Count > 0)
                 {
-                    tagCommandEvent commandEvent = m_pQueue.Dequeue();
-                    return commandEvent;
+                    return m_pQueue.Dequeue();
                 }
                 else
                 {
@@ -113,8 +112,7 @@ namespace Lorraria.DMM
             {
                 if (m_pQueue.Count > 0)
                 {
-                    tagCommandEvent commandEvent = m_pQueue.Peek();
-                    return commandEvent;
+                    return m_pQueue.Peek();
                 }
                 else
                 {
@@ -134,11 +132,9 @@ namespace Lorraria.DMM
 
         public tagReturnStruct Pop()
         {
-            int nCount = 0;
             lock (m_objLockStack)
             {
-                nCount = m_pStack.Count;
-                if (nCount > 0)
+                if (m_pStack.Count > 0)
                 {
                     return m_pStack.Pop();
                 }
@@ -156,11 +152,9 @@ namespace Lorraria.DMM
         {
             get 
             { 
-                string str;
                 lock (m_obLockStr)
                 {
-                    str = m_strResultBuf;
-                    return str;
+                    return m_strResultBuf;
                 }
             
             }
@@ -220,7 +214,7 @@ namespace Lorraria.DMM
             // paired with its caller.
             lock (m_objRead)
             {
-                int nMessageResult = 0;
+                int nMessageResult = DMMResult.DMM_SUCCESS;
                 // After exit is requested nothing is sent and 0 is returned with strResult
                 // unchanged.
                 if (m_bExit)
@@ -337,7 +331,7 @@ namespace Lorraria.DMM
                     tagCommandEvent commandEvent = DeQueue();
                     if (commandEvent != null)
                     {
-                        strbuilder = strbuilder.Clear();
+                        strbuilder.Clear();
 
                         int nResult = DMMResult.DMM_FAILURE;                        
                         try
