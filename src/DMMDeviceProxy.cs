@@ -1064,14 +1064,14 @@ namespace Lorraria.DMM
             string strRange = GetCurrentRange();
             try
             {
-                double nRange = Convert.ToDouble(strRange);
+                double dbRange = Convert.ToDouble(strRange);
                 nRow = nMode;
                 nCol = -1;
                 if (nMode >= 0 && nMode < m_dbRangeArray.Length)
                 {
                     for (int i = 0; i < m_dbRangeArray[nMode].Length; ++i)
                     {
-                        if (nRange.Equals(m_dbRangeArray[nMode][i]))
+                        if (dbRange.Equals(m_dbRangeArray[nMode][i]))
                         {
                             nCol = i;
                             break;
@@ -1110,15 +1110,15 @@ namespace Lorraria.DMM
         /// <returns></returns>
         public double GetCurrentRangeValue()
         {
-            double nRange = 0;
+            double dbRange = 0;
             int nRow = -1;
             int nCol = -1;
             GetRangeRowCol(ref nRow, ref nCol);
             if (nRow >= 0 && nRow < m_dbRangeArray.Length && nCol >= 0 && nCol < m_dbRangeArray[nRow].Length)
             {
-                nRange = m_dbRangeArray[nRow][nCol];
+                dbRange = m_dbRangeArray[nRow][nCol];
             }
-            return nRange;
+            return dbRange;
         }
 
         /// <summary>
@@ -2105,17 +2105,17 @@ namespace Lorraria.DMM
         /// <summary>
         /// 将指定值变化格式化成万用表支持的字符串格式在编辑框上显示出来
         /// </summary>
-        /// <param name="bFlag"></param>
+        /// <param name="bIncrease"></param>
         /// <param name="strEditValue"></param>
         /// <returns></returns>
-        private string GetDataStringFromEditValue(bool bFlag, string strEditValue)
+        private string GetDataStringFromEditValue(bool bIncrease, string strEditValue)
         {
             // Steps DataCol one column along the current unit table and re-formats the edit text
             // in that column's unit and integer width. Outside the table the step is undone and
             // the text returned unchanged, so DataCol stays a valid index.
             if (strEditValue.Length > 0)
             {
-                if (bFlag)
+                if (bIncrease)
                 {
                     DataCol += 1;
                 }
@@ -2152,7 +2152,7 @@ namespace Lorraria.DMM
                 }
                 else
                 {
-                    if (bFlag)
+                    if (bIncrease)
                     {
                         DataCol -= 1;
                     }
@@ -2187,12 +2187,12 @@ namespace Lorraria.DMM
                     if (nLeng != -1)
                     {
                         char ch = strEditValue[0];
-                        bool bHasFlag = false;
+                        bool bHasSign = false;
                         // A leading '+' or '-' is removed before parsing and put back in front of
                         // the formatted result.
                         if (ch.Equals('+') || ch.Equals('-'))
                         {
-                            bHasFlag = true;
+                            bHasSign = true;
                             strEditValue = strEditValue.Substring(1);
                         }
                         strEditValue = strEditValue.Substring(0, nLeng);
@@ -2203,7 +2203,7 @@ namespace Lorraria.DMM
                         double dbValue = Convert.ToDouble(strValue);
 
                         string strResult;
-                        if (bHasFlag)
+                        if (bHasSign)
                         {
                             strResult = ch + FormatStringDefault(dbValue, nNumDecimalLeft, strUnit);
                         }
@@ -2228,12 +2228,12 @@ namespace Lorraria.DMM
         /// <summary>
         /// 格式化dBm功能模块的字符串
         /// </summary>
-        /// <param name="bFlag"></param>
+        /// <param name="bIncrease"></param>
         /// <param name="strValue"></param>
         /// <returns></returns>
-        private string FormatdBmStringFromEditValue(bool bFlag, string strValue)
+        private string FormatdBmStringFromEditValue(bool bIncrease, string strValue)
         {
-            if (bFlag)
+            if (bIncrease)
             {
                 // Up uses two integer digits and down one.
                 return FormatEditString(strValue, 2, "dBm");
@@ -2330,7 +2330,7 @@ namespace Lorraria.DMM
                 // as one block and further movement is locked.
                 if ((m_strEditValue[SelectionStart] >= 'a' && m_strEditValue[SelectionStart] <= 'z') ||
                     (m_strEditValue[SelectionStart] >= 'A' && m_strEditValue[SelectionStart] <= 'Z') ||
-                    m_strEditValue[SelectionStart] >= 937)
+                    m_strEditValue[SelectionStart] >= 'Ω')
                 {
                     if (!CharKeyboard)
                     {
@@ -2426,7 +2426,7 @@ namespace Lorraria.DMM
         }
 
         /// <summary>
-        /// 设置触发的延迟类型bIsEqualSigns TRUE: AUTO FALSE: NALUTAUT
+        /// 设置触发的延迟类型 TRUE: AUTO FALSE: MANUAL
         /// </summary>
         /// <param name="bFlag"></param>
         public void SetTriggerDelayMode(bool bFlag)
@@ -2638,9 +2638,9 @@ namespace Lorraria.DMM
         /// <returns></returns>
         public bool GetCalibrationState()
         {
-            string strCode = "CAL:SEC:STAT?";
+            string strCommand = "CAL:SEC:STAT?";
             string strResult = "";
-            ReadCommand(strCode, ref strResult);
+            ReadCommand(strCommand, ref strResult);
             // Returns true when security is OFF. The setter sends the opposite state with the
             // code.
             if (strResult.Equals("OFF"))
@@ -3065,24 +3065,23 @@ namespace Lorraria.DMM
             double dbCurrentDataLogRateValue = GetDataLogRate();
             if (dbCurrentDataLogRateValue != 0)
             {
-                double dbMaxTime = 1800000.0;
-                double dbValue = dbMaxTime / dbCurrentDataLogRateValue;
-                string strValue = Math.Abs(Convert.ToInt32(dbValue)).ToString();
-                int nCount = strValue.Length;
+                double dbMaxSampleCount = 1800000.0;
+                double dbMaxTime = dbMaxSampleCount / dbCurrentDataLogRateValue;
+                string strValue = Math.Abs(Convert.ToInt32(dbMaxTime)).ToString();
+                int nDigits = strValue.Length;
 
                 // These limits drive the max check in the increment/decrement editors. When the
                 // rate reads 0, a fixed six digits and 720000 are used.
                 SupportMaxValue = true;
-                SettingMaximumValue = Convert.ToInt32(dbValue);
+                SettingMaximumValue = Convert.ToInt32(dbMaxTime);
 
-                return FormatIntToString((int)dbStopTime, nCount, "S");
+                return FormatIntToString((int)dbStopTime, nDigits, "S");
             }
-            int nC = 6;
 
             SupportMaxValue = true;
             SettingMaximumValue = 720000;
 
-            return FormatIntToString((int)dbStopTime, nC, "S");
+            return FormatIntToString((int)dbStopTime, 6, "S");
         }
 
         /// <summary>
@@ -3219,12 +3218,12 @@ namespace Lorraria.DMM
         }
 
         /// <summary>
-        /// 记录数据日志数据采集错误计数
+        /// 记录数据日志自动档提示已显示的计数
         /// </summary>
         private int m_nDataLogAtRangeAutoCount = 0;
 
         /// <summary>
-        /// 记录数据日志数据采集错误计数
+        /// 记录数据日志自动档提示已显示的计数
         /// </summary>
         public int DataLogAtRangeAutoCount
         {
@@ -3277,7 +3276,7 @@ namespace Lorraria.DMM
                 return;
             }
             // With auto range on, the log is not started. Flags are raised so the UI shows a tip,
-            // and the error count is reset.
+            // and the tip's count is reset.
             if (GetCurrentRangeAuto())
             {
                 IsDataLogAtRangeAuto = true;
@@ -3289,8 +3288,8 @@ namespace Lorraria.DMM
             this.IsShowDataLogAtRangeAutoTips = false;
             string strCommand;
             // The run state is read first so the same call either starts or stops the log.
-            bool bTemp = GetDataLogRunState();
-            if (bTemp)
+            bool bWasRunning = GetDataLogRunState();
+            if (bWasRunning)
             {
                 strCommand = "DAT:STOP";
             }
@@ -3302,7 +3301,7 @@ namespace Lorraria.DMM
 
             // The total is computed only when starting, after DAT:RUN, so it reflects the stop
             // settings in force for this run.
-            if (!bTemp)
+            if (!bWasRunning)
             {
                 GetDataLogTotalNumber();
             }            
@@ -3670,7 +3669,7 @@ namespace Lorraria.DMM
                 // Up to five consecutive failed or empty reads are tolerated. On the sixth,
                 // m_nTotalNum is cut back to the points already read, so later paging and export
                 // only cover those.
-                int nCreepNumber = 5;
+                int nMaxFailCount = 5;
                 m_bReadDataLogThreadIsRunning = true;
                 if (m_nTotalNum > 0)
                 {
@@ -3678,7 +3677,7 @@ namespace Lorraria.DMM
                     m_dbDataLogMinValue = 0;
                     m_dbDataLogAverageValue = 0;
                     m_nProgressBarDataLogRead = 0;
-                    int nPosition = 100;
+                    int nBlockCount = 100;
                     int nBufferLength = 2000;
                     string strPreOutPut = "DAT:DATA? ";
                     string strOutput;
@@ -3689,9 +3688,9 @@ namespace Lorraria.DMM
                     double dbValue = 0;
                     while (nIndex <= m_nTotalNum)
                     {
-                        sb = sb.Clear();
+                        sb.Clear();
                         strOutput = "";
-                        string strSendCommandComm = strPreOutPut + nIndex + "," + nPosition;
+                        string strSendCommandComm = strPreOutPut + nIndex + "," + nBlockCount;
                         nBufferLength = 2000;
 
                         //直接发送最大可以发送的数据的量
@@ -3700,7 +3699,7 @@ namespace Lorraria.DMM
                         if (nReceiveResult != DMMResult.DMM_SUCCESS || sb.Length <= 0)
                         {
                             nCount++;
-                            if (nCount > nCreepNumber)
+                            if (nCount > nMaxFailCount)
                             {
                                 m_nTotalNum = nIndex - 1;
                                 m_nProgressBarDataLogRead = 1000;
@@ -3762,7 +3761,7 @@ namespace Lorraria.DMM
                         nIndex += strArray.Length;
                         // Progress is in tenths of a percent (scale 1000). Example: 500 of 2000
                         // read gives 250.
-                        m_nProgressBarDataLogRead = Convert.ToInt32(Math.Floor(((double)(nIndex - 1) * 1000.0) / (double)m_nTotalNum));
+                        m_nProgressBarDataLogRead = Convert.ToInt32(Math.Floor(((nIndex - 1) * 1000.0) / m_nTotalNum));
                     }
                     // The average divides by m_nTotalNum, which the failure path above may have
                     // reduced to the points actually read.
@@ -3927,7 +3926,6 @@ namespace Lorraria.DMM
         public void SetCurrentProfile()
         {
             string strFullFileName = AppDomain.CurrentDomain.BaseDirectory + "config.ini";
-            Directory.GetCurrentDirectory();
             string strCurrentMode = GetCurrentMode();
             string strRange = "Range";
             string strResolution = "Resolution";
@@ -4203,7 +4201,7 @@ namespace Lorraria.DMM
         private string m_strUpgradeFilePath = g_strFirmwarePath + "\\DMM6000.bin";
 
         /// <summary>
-        /// 万用表设备固件文件路径，其类型为委托，接收指向INI文件地址
+        /// 万用表设备固件升级的函数表
         /// </summary>
         private tagFirmwareUpgrade m_pUpgradePtr = new tagFirmwareUpgrade();
 
@@ -4258,15 +4256,15 @@ namespace Lorraria.DMM
         /// <returns></returns>
         public bool GetUpgradeStatus()
         {
-            bool nResult = false;
+            bool bResult = false;
             int nBufferLength = 100;
             StringBuilder sb = new StringBuilder(nBufferLength);
-            int nRnt = m_pUpgradePtr.GetUpgradeState(sb, ref nBufferLength);
-            if (nRnt == DMMResult.DMM_SUCCESS)
+            int nResult = m_pUpgradePtr.GetUpgradeState(sb, ref nBufferLength);
+            if (nResult == DMMResult.DMM_SUCCESS)
             {
-                nResult = (sb.ToString().Equals("SUCCESS"));
+                bResult = (sb.ToString().Equals("SUCCESS"));
             }
-            return nResult;
+            return bResult;
         }
 
         /// <summary>
@@ -4288,7 +4286,7 @@ namespace Lorraria.DMM
         }
 
         /// <summary>
-        /// 获取字符所长度
+        /// 获取固件文件的CRC校验是否正确
         /// </summary>
         /// <returns></returns>
         public bool GetUpgradeFileIsCRC()
